@@ -81,10 +81,6 @@ public partial class Inventory_DataXML_MinimumStockDataXML : System.Web.UI.Page
     protected void GenDataTableForPrepareExportExcel()
     {
         DataTable dsExport = (DataTable)Session["dtExport"];
-        if (dsExport == null)
-        {
-            dsExport = new DataTable();
-        }
 
         dtMinimumStock = new DataTable("dtMinimumStock");
         dtMinimumStock.Columns.Add("No", typeof(int));        
@@ -93,6 +89,10 @@ public partial class Inventory_DataXML_MinimumStockDataXML : System.Web.UI.Page
         dtMinimumStock.Columns.Add("MaterialMinimumAmount", typeof(decimal));
         dtMinimumStock.Columns.Add("MaterialCurrentAmount", typeof(decimal));
         dtMinimumStock.Columns.Add("MaterialUnitName");
+        if (dsExport == null)
+        {
+            dsExport = dtMinimumStock.Clone();
+        }
 
         if (dtResult.Rows.Count > 0)
         {

@@ -1,0 +1,26 @@
+CREATE TABLE IF NOT EXISTS FormatParam (
+  LangID INT NOT NULL PRIMARY KEY,
+  MaterialQtyFormat VARCHAR(50) NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS Materials (
+  MaterialID INT NOT NULL PRIMARY KEY,
+  MaterialCode VARCHAR(50) NOT NULL,
+  MaterialName VARCHAR(255) NOT NULL,
+  UnitName VARCHAR(50) NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS MaterialMinimumStock (
+  InventoryID INT NOT NULL,
+  MaterialID INT NOT NULL,
+  MinimumAmount DECIMAL(18,4) NOT NULL,
+  PRIMARY KEY (InventoryID, MaterialID)
+);
+
+CREATE TABLE IF NOT EXISTS StockCard (
+  StockCardID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  InventoryID INT NOT NULL,
+  MaterialID INT NOT NULL,
+  MovementDate DATE NOT NULL,
+  Amount DECIMAL(18,4) NOT NULL
+);
