@@ -153,8 +153,8 @@ public partial class Inventory_DataXML_MinimumStockDataXML : System.Web.UI.Page
                 currentAmt = Convert.ToDecimal(dtResult.Rows[i]["CurrentAmount"]);
 
                 xr.WriteStartElement("row");
-                xr.WriteAttributeString("id", ((int)(i + 1)).ToString());
-                xr.WriteElementString("cell", ((int)(i + 1)).ToString());
+                xr.WriteAttributeString("id", (i + 1).ToString());
+                xr.WriteElementString("cell", (i + 1).ToString());
 
                 xr.WriteStartElement("cell");
                 xr.WriteCData(dtResult.Rows[i]["MaterialCode"].ToString());
