@@ -80,7 +80,7 @@ public partial class Inventory_DataXML_MinimumStockDataXML : System.Web.UI.Page
 
     protected void GenDataTableForPrepareExportExcel()
     {
-        DataTable dsExport = (DataTable)Session["dtExport"];
+        DataTable dtExport = (DataTable)Session["dtExport"];
 
         dtMinimumStock = new DataTable("dtMinimumStock");
         dtMinimumStock.Columns.Add("No", typeof(int));        
@@ -89,9 +89,9 @@ public partial class Inventory_DataXML_MinimumStockDataXML : System.Web.UI.Page
         dtMinimumStock.Columns.Add("MaterialMinimumAmount", typeof(decimal));
         dtMinimumStock.Columns.Add("MaterialCurrentAmount", typeof(decimal));
         dtMinimumStock.Columns.Add("MaterialUnitName");
-        if (dsExport == null)
+        if (dtExport == null)
         {
-            dsExport = dtMinimumStock.Clone();
+            dtExport = dtMinimumStock.Clone();
         }
 
         if (dtResult.Rows.Count > 0)
@@ -99,7 +99,7 @@ public partial class Inventory_DataXML_MinimumStockDataXML : System.Web.UI.Page
             DataRow dr,dr2;
             for (int i = 0; i <= dtResult.Rows.Count - 1; i++)
             {
-                dr = dsExport.NewRow();
+                dr = dtExport.NewRow();
                 dr[0] = (i + 1);
                 dr[1] = dtResult.Rows[i]["MaterialCode"];
                 dr[2] = dtResult.Rows[i]["MaterialName"];
@@ -107,7 +107,7 @@ public partial class Inventory_DataXML_MinimumStockDataXML : System.Web.UI.Page
                 dr[4] = dtResult.Rows[i]["CurrentAmount"];
                 dr[5] = dtResult.Rows[i]["UnitName"];
 
-                dsExport.Rows.Add(dr);
+                dtExport.Rows.Add(dr);
 
                 // gen dtMinStock
                 dr2 = dtMinimumStock.NewRow();
@@ -119,7 +119,7 @@ public partial class Inventory_DataXML_MinimumStockDataXML : System.Web.UI.Page
                 dr2[5] = (dtResult.Rows[i]["UnitName"]);
                 dtMinimumStock.Rows.Add(dr2); 
             }
-            Session["dtExportExcel"] = dsExport;
+            Session["dtExportExcel"] = dtExport;
 
             DataSet dtsExcelResport = new DataSet();
             dtsExcelResport.Tables.Add(dtMinimumStock);
