@@ -121,9 +121,9 @@ public partial class Inventory_DataXML_MinimumStockDataXML : System.Web.UI.Page
             }
             Session["dtExportExcel"] = dtExport;
 
-            DataSet dtsExcelResport = new DataSet();
-            dtsExcelResport.Tables.Add(dtMinimumStock);
-            Session["dsMinimumStock"] = dtsExcelResport;
+            DataSet dtsExcelReport = new DataSet();
+            dtsExcelReport.Tables.Add(dtMinimumStock);
+            Session["dsMinimumStock"] = dtsExcelReport;
         }
 
     }
